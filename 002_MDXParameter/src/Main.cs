@@ -667,14 +667,14 @@ namespace MDXParameter
                 // query reads after stopping.
                 tableWriter.InitializeAsWriter(trcServer, sqlConnInfo, tableName);
 
+                // record current trace status, before the worker that reads it starts
+                traceStatus = "start";
+
                 //  Start a background worker thread to save trace data to SQL table
                 worker = new Thread(DoWork);
                 // Writing runs on a separate thread so the form stays responsive while the trace
                 // runs.
                 worker.Start();
-
-                // record current trace status
-                traceStatus = "start";
 
                 Status.Items["lblProfilerStatus"].Text = "Profiler Trace Running on SSAS server " + traceServer;
 
