@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Microsoft.AnalysisServices.AdomdClient;
-using Microsoft.AnalysisServices.Controls.QueryExecution;
 
 namespace Microsoft.AnalysisServices.Controls.QueryExecution
 {
