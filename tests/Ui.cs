@@ -74,7 +74,7 @@ namespace Tests
 
         internal static void Click(Main main, string field)
         {
-            object item = typeof(Main).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(main);
+            object item = Get<object>(main, field);
             if (item is Button)
             {
                 ((Button)item).PerformClick();

@@ -84,17 +84,18 @@ namespace Microsoft.AnalysisServices.Xmla
             XNamespace md = "urn:schemas-microsoft-com:xml-analysis:mddataset";
 
             // Every member of an axis stands under the hierarchy of its first.
+            string[] hierarchies = axes.Select(members => Hierarchy(members[0])).ToArray();
             return Envelope(new XElement(xmla + "ExecuteResponse", new XElement(xmla + "return", new XElement(md + "root",
                 new XElement(md + "OlapInfo",
                     new XElement(md + "CubeInfo", new XElement(md + "Cube", new XElement(md + "CubeName", cube))),
                     new XElement(md + "AxesInfo", axes.Select((members, axis) => new XElement(md + "AxisInfo", new XAttribute("name", "Axis" + axis),
-                        new XElement(md + "HierarchyInfo", new XAttribute("name", Hierarchy(members[0])),
-                            new XElement(md + "UName", new XAttribute("name", Hierarchy(members[0]) + ".[MEMBER_UNIQUE_NAME]")),
-                            new XElement(md + "Caption", new XAttribute("name", Hierarchy(members[0]) + ".[MEMBER_CAPTION]")))))),
+                        new XElement(md + "HierarchyInfo", new XAttribute("name", hierarchies[axis]),
+                            new XElement(md + "UName", new XAttribute("name", hierarchies[axis] + ".[MEMBER_UNIQUE_NAME]")),
+                            new XElement(md + "Caption", new XAttribute("name", hierarchies[axis] + ".[MEMBER_CAPTION]")))))),
                     new XElement(md + "CellInfo", new XElement(md + "FmtValue", new XAttribute("name", "FORMATTED_VALUE")))),
                 new XElement(md + "Axes", axes.Select((members, axis) => new XElement(md + "Axis", new XAttribute("name", "Axis" + axis),
                     new XElement(md + "Tuples", members.Select(member => new XElement(md + "Tuple",
-                        new XElement(md + "Member", new XAttribute("Hierarchy", Hierarchy(members[0])),
+                        new XElement(md + "Member", new XAttribute("Hierarchy", hierarchies[axis]),
                             new XElement(md + "UName", member),
                             new XElement(md + "Caption", member.Substring(member.LastIndexOf('[') + 1).TrimEnd(']'))))))))),
                 new XElement(md + "CellData", "")))));
