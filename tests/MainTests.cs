@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using MDXParameter;
 using Xunit;
@@ -50,6 +51,8 @@ namespace Tests
                 Assert.Equal(new[] { "1", "3" }, Column(grid, "RowNumber"));
                 Assert.Equal("Start Trace", Ui.Get<Button>(main, "btnStartTrace").Text);
                 Assert.True(grid.Enabled);
+                // the worker ended on its own after the trace was stopped, not by an abort
+                Assert.Equal(ThreadState.Stopped, Ui.Get<Thread>(main, "worker").ThreadState);
             }
         }
 
@@ -93,6 +96,15 @@ namespace Tests
                 Ui.Click(main, "btnModifyQuery");
                 Ui.Click(main, "btnQueryCancel");
                 Assert.False(panel.Visible);
+
+                // a query without RequestParameters and DatabaseName still shows a row's query
+                Ui.Click(main, "btnModifyQuery");
+                Ui.Get<TextBox>(main, "txbProfilerSQLQuery").Text = "select [RowNumber],[TextData],[EventClass] from MDXTraceQueryStart where RowNumber<>0";
+                Ui.Click(main, "btnRefreshProfilerSQLResult");
+                DataGridView grid = Ui.Get<DataGridView>(main, "grdProfilerResults");
+                grid.CurrentCell = grid.Rows[1].Cells[0];
+                Assert.Equal("SELECT [Measures].[Amount] ON 0 FROM [Retail]", Ui.Get<TextBox>(main, "txbMDX").Text);
+                Assert.Equal("", Ui.Get<Label>(main, "lblCurrentOLAPDatabase").Text);
             }
         }
 
@@ -195,8 +207,11 @@ namespace Tests
             keyDown.Invoke(parameters, new object[] { new KeyEventArgs(Keys.Control | Keys.C) });
             Assert.Equal(parameters.Text, Clipboard.GetText());
 
+            // exit while a trace runs: its worker must not keep the process alive
+            Ui.Click(main, "btnStartTrace");
             Ui.Click(main, "exitToolStripMenuItem");
             Assert.True(main.IsDisposed);
+            Assert.True(Ui.Get<Thread>(main, "worker").IsBackground);
         }
     }
 }

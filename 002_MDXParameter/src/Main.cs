@@ -75,6 +75,7 @@ namespace MDXParameter
         private DlgSetup DialogLogin;
         private Thread worker;
         private TraceTable tableWriter;
+        private TraceServer trcServer;
 
         private DataSet ds;
         private DataView dv;
@@ -641,7 +642,7 @@ namespace MDXParameter
             {
                 // Create a connection to Analysis Server
                 OlapConnectionInfo connInfo = new OlapConnectionInfo();
-                TraceServer trcServer = new TraceServer();
+                trcServer = new TraceServer();
 
                 connInfo.UseIntegratedSecurity = true;
                 connInfo.ServerName = traceServer;
@@ -672,6 +673,7 @@ namespace MDXParameter
 
                 //  Start a background worker thread to save trace data to SQL table
                 worker = new Thread(DoWork);
+                worker.IsBackground = true;
                 // Writing runs on a separate thread so the form stays responsive while the trace
                 // runs.
                 worker.Start();
@@ -699,8 +701,12 @@ namespace MDXParameter
                 traceStatus = "stopping";
                 Status.Items["lblProfilerStatus"].Text = "Profiler Trace Stopping";
 
-                // kill background thread so it stops saving trace data
-                worker.Abort();
+                // stop the trace so the worker's last Write returns, wait for the worker to end, then
+                // close the table writer and the trace reader
+                trcServer.Stop();
+                worker.Join();
+                tableWriter.Close();
+                trcServer.Close();
 
                 // change status info
                 traceStatus = "stop";
@@ -755,9 +761,9 @@ namespace MDXParameter
             // build a dataset for SQL query results
             this.ds = SqlHelper.ExecuteDataset(SQLServerConnection, CommandType.Text, this.txbProfilerSQLQuery.Text);
 
-            // Only rows whose EventClass equals 9 are listed. The View Query End menu switches
-            // between this filter and all rows.
-            dv = new DataView(this.ds.Tables[0], "EventClass=9", "", DataViewRowState.CurrentRows);
+            // Only rows whose EventClass equals 9 are listed, unless View Query End is checked. The
+            // View Query End menu switches between this filter and all rows.
+            dv = new DataView(this.ds.Tables[0], viewQueryEndToolStripMenuItem.Checked ? "" : "EventClass=9", "", DataViewRowState.CurrentRows);
 
             grdProfilerResults.DataSource = dv;
 
@@ -809,7 +815,7 @@ namespace MDXParameter
             }
 
             // get parameters
-            string parameters = dv[e.RowIndex].Row.ItemArray.GetValue(RequestParametersIndex).ToString();
+            string parameters = RequestParametersIndex == -1 ? "" : dv[e.RowIndex].Row.ItemArray.GetValue(RequestParametersIndex).ToString();
             // Each "\n" becomes "\n\r\n" so the multiline TextBox sees a CR LF pair and breaks the
             // line.
             this.txbParameters.Text = parameters.Replace("\n", "\n\r\n"); ;
@@ -828,8 +834,10 @@ namespace MDXParameter
                 dgvParameters.DataSource = new DataTable();
             }
 
-            // The row's DatabaseName becomes the catalog used when the query is executed.
-            lblCurrentOLAPDatabase.Text = dv[e.RowIndex].Row.ItemArray.GetValue(dv.Table.Columns.IndexOf("DatabaseName")).ToString();
+            // The row's DatabaseName becomes the catalog used when the query is executed; without
+            // that column the catalog is left empty.
+            int DatabaseNameIndex = dv.Table.Columns.IndexOf("DatabaseName");
+            lblCurrentOLAPDatabase.Text = DatabaseNameIndex == -1 ? "" : dv[e.RowIndex].Row.ItemArray.GetValue(DatabaseNameIndex).ToString();
 
         }
 
@@ -855,8 +863,9 @@ namespace MDXParameter
                 {
                     // Column 0 of the parameter table is used as the name and column 1 as the
                     // value, by position. Each match is case-insensitive and the value is wrapped
-                    // in double quotes, so @Year with value 2010 becomes "2010".
-                    MDX = Regex.Replace(MDX, "@" + parameterView[i][0].ToString(), "\"" + parameterView[i][1].ToString() + "\"", RegexOptions.IgnoreCase);
+                    // in double quotes, so @Year with value 2010 becomes "2010". A "$" in the value
+                    // is doubled so that it is taken as itself, not as a substitution.
+                    MDX = Regex.Replace(MDX, "@" + parameterView[i][0].ToString(), "\"" + parameterView[i][1].ToString().Replace("$", "$$") + "\"", RegexOptions.IgnoreCase);
                 }
 
                 dgvParameters.DataSource = parameterDS.Tables[0];

@@ -21,6 +21,7 @@ namespace Microsoft.SqlServer.Management.Trace
         private string feedFileName;
         private DataTable events;
         private int eventsRead;
+        private volatile bool stopped;
 
         public void InitializeAsReader(SqlOlapConnectionInfoBase connectionInfo, string templateFileName)
         {
@@ -49,11 +50,12 @@ namespace Microsoft.SqlServer.Management.Trace
 
         /// <summary>
         /// The next event of the template's classes, with the template's columns. When the feed has no more,
-        /// it waits and reads the feed again, so that events added while the trace runs are captured too.
+        /// it waits and reads the feed again, so that events added while the trace runs are captured too; once
+        /// the trace is stopped there are no more events, and it gives null.
         /// </summary>
         internal object[] Read()
         {
-            while (true)
+            while (!stopped)
             {
                 while (eventsRead < events.Rows.Count)
                 {
@@ -67,6 +69,18 @@ namespace Microsoft.SqlServer.Management.Trace
                 Thread.Sleep(500);
                 events = LoadFeed();
             }
+
+            return null;
+        }
+
+        public void Stop()
+        {
+            stopped = true;
+        }
+
+        public void Close()
+        {
+            stopped = true;
         }
 
         private DataTable LoadFeed()
@@ -80,13 +94,14 @@ namespace Microsoft.SqlServer.Management.Trace
     public class TraceTable
     {
         private TraceServer reader;
+        private SqliteConnection connection;
         private SqliteCommand insert;
         private int rowNumber;
 
         public void InitializeAsWriter(TraceServer source, SqlConnectionInfo connectionInfo, string tableName)
         {
             reader = source;
-            SqliteConnection connection = SqlDatabase.Open(connectionInfo.DatabaseName);
+            connection = SqlDatabase.Open(connectionInfo.DatabaseName);
 
             // EventClass is a number and the times are dates, as in a trace table; the rest is text.
             string columns = string.Join(", ", reader.Columns.Select(column => "[" + column + "] "
@@ -98,11 +113,15 @@ namespace Microsoft.SqlServer.Management.Trace
         }
 
         /// <summary>
-        /// Writes the reader's next event as the next row.
+        /// Writes the reader's next event as the next row; false once the trace has no more events.
         /// </summary>
-        public void Write()
+        public bool Write()
         {
             object[] values = reader.Read();
+            if (values == null)
+            {
+                return false;
+            }
 
             insert.Parameters.Clear();
             insert.Parameters.AddWithValue("@RowNumber", rowNumber + 1);
@@ -113,6 +132,13 @@ namespace Microsoft.SqlServer.Management.Trace
 
             insert.ExecuteNonQuery();
             rowNumber++;
+            return true;
+        }
+
+        public void Close()
+        {
+            insert.Dispose();
+            connection.Close();
         }
     }
 }
