@@ -75,22 +75,22 @@ namespace ASControlsWrapper
                 #endregion
 
                 #region star the object up
-                FieldInfo mi1 = asmdMDXQueryResultFormatter.GetField("m_gridBinder",
+                FieldInfo gridBinderField = asmdMDXQueryResultFormatter.GetField("m_gridBinder",
                     BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
-                FieldInfo mi1a = asmdMDXQueryResultFormatter.GetField("m_arrayColumnWidths",
+                FieldInfo columnWidthsField = asmdMDXQueryResultFormatter.GetField("m_arrayColumnWidths",
                     BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
 
                 // The binder and widths go straight into the formatter's fields, and this has to
                 // happen before PrepareGrid runs on them.
-                mi1.SetValue(queryResultFormatter, GridBinder);
+                gridBinderField.SetValue(queryResultFormatter, GridBinder);
 
-                mi1a.SetValue(queryResultFormatter, columnWidths);
+                columnWidthsField.SetValue(queryResultFormatter, columnWidths);
 
                 // call non public method
-                MethodInfo mi2 = asmdMDXQueryResultFormatter.GetMethod(
+                MethodInfo prepareGridMethod = asmdMDXQueryResultFormatter.GetMethod(
                 "PrepareGrid",
                 BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
-                mi2.Invoke(queryResultFormatter, new object[] { });
+                prepareGridMethod.Invoke(queryResultFormatter, new object[] { });
                 #endregion
 
                 return result;
