@@ -818,7 +818,7 @@ namespace MDXParameter
             string parameters = RequestParametersIndex == -1 ? "" : dv[e.RowIndex].Row.ItemArray.GetValue(RequestParametersIndex).ToString();
             // Each "\n" becomes "\n\r\n" so the multiline TextBox sees a CR LF pair and breaks the
             // line.
-            this.txbParameters.Text = parameters.Replace("\n", "\n\r\n"); ;
+            this.txbParameters.Text = parameters.Replace("\n", "\n\r\n");
 
             // The untouched query text is kept so that unchecking Replace Parameter can restore
             // it.
@@ -847,7 +847,7 @@ namespace MDXParameter
             // handler fills txbParameters before calling this method, so that order must stay.
             if (this.cbxReplaceParameter.Checked && (this.txbParameters.Text.Length > 0))
             {
-                DataSet parameterDS = new DataSet(); ;
+                DataSet parameterDS = new DataSet();
 
                 XmlTextReader parameterReader = new XmlTextReader(new System.IO.StringReader(Parameters));
                 parameterReader.XmlResolver = null;
